@@ -970,9 +970,7 @@ namespace ExcelManager
 
                     if (objvalue == null)
                     {
-                        // Trim returns a new string that is discarded here, so strFieldValue keeps
-                        // its whitespace.
-                        strFieldValue.Trim();
+                        strFieldValue = strFieldValue.Trim();
                         break;
                     }
                     else
