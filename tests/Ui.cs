@@ -138,9 +138,9 @@ static class Ui
         timer.Tick += delegate
         {
             Form f = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Visible);
-            FieldInfo text = f == null ? null : f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
             if (f == null)
                 return;
+            FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
             if (DateTime.Now > deadline)
                 f.Close();
             else if (text != null)
