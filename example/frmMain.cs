@@ -45,10 +45,10 @@ namespace ExcelManagerExample
                 .OrderBy(t => !t.Equals(AppDefines.DataType.DATA_PRODUCT_DEPARTMENT)).ToArray());
             cmbDataType.SelectedIndex = 0;
             cmbDataType.SetBounds(12, 12, 282, 21);
-            Button btnExport = new Button { Name = "btnExport", Text = "Export" };
+            Button btnExport = new Button { Text = "Export" };
             btnExport.SetBounds(312, 11, 75, 25);
             btnExport.Click += (s, e) => new CExcelManager().ExportExcel((AppDefines.DataType)cmbDataType.SelectedItem, dgvDepartment);
-            Button btnImport = new Button { Name = "btnImport", Text = "Import" };
+            Button btnImport = new Button { Text = "Import" };
             btnImport.SetBounds(393, 11, 75, 25);
             btnImport.Click += (s, e) => new CExcelManager().ImportExcel((AppDefines.DataType)cmbDataType.SelectedItem, dgvDepartment, KEY_COLUMN_INDEX, m_dtDepartment);
             Controls.AddRange(new Control[] { cmbDataType, btnExport, btnImport, dgvDepartment });
