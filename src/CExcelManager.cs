@@ -51,6 +51,7 @@ namespace ExcelManager
             {
                 strExcelVersion = key.GetValue(string.Empty).ToString();
                 key.GetValueNames();
+                key.Close();
 
                 if (!string.IsNullOrEmpty(strExcelVersion))
                 {
@@ -150,9 +151,9 @@ namespace ExcelManager
 
             SaveFileDialog saveFileDialog = new SaveFileDialog();
             saveFileDialog.Title = AppFunctions.GetCaption(AppDefines.AppCaptionCategory.FUNCTIONS, "EXCEL_EXPORT_TITLE", "Save data to excel file");
-            // The default name always ends in .xls, even if the user picks the .xlsx filter. The
+            // The default name has no extension, so the dialog adds the chosen filter's one. The
             // filter index alone decides the format on save.
-            saveFileDialog.FileName = string.Format("{0}.xls", m_strExportName);
+            saveFileDialog.FileName = m_strExportName;
             saveFileDialog.Filter = GetFileDialogFilterString();
             if (saveFileDialog.ShowDialog() == DialogResult.OK)
             {
@@ -353,11 +354,14 @@ namespace ExcelManager
                 releaseObject(xlWs);
             }
 
-            // When the sheet is missing, the method returns before the workbook is closed and Quit
-            // is called, leaving that process open.
+            // When the sheet is missing, the workbook is closed and Excel quits before returning.
             if (xlWorkSheet == null)
             {
                 m_dlgExcelStatus.SetResult(false, AppFunctions.GetCaption(AppDefines.AppCaptionCategory.EXCEPTION, "ERR_XLIMPORT_NOSHEET", "Could not find excel sheet."));
+                xlWorkBook.Close(false, Type.Missing, Type.Missing);
+                xlApp.Quit();
+                releaseObject(xlWorkBook);
+                releaseObject(xlApp);
                 return blRet;
             }
 
@@ -446,10 +450,9 @@ namespace ExcelManager
                             break;
                         }
 
-                        // Rows whose key cell does not parse as an integer are skipped without a
-                        // message. An empty key cell makes Value null, so ToString throws and the
-                        // catch ends the whole import.
-                        if (nKeyFieldIndex1 > 0 && nKeyFieldIndex2 == 0 && int.TryParse(xlWorkSheet.Cells[j, nKeyFieldIndex1].Value.ToString(), out nKeyFieldValue1))
+                        // Rows whose key cell does not parse as an integer, or is empty, are
+                        // skipped without a message.
+                        if (nKeyFieldIndex1 > 0 && nKeyFieldIndex2 == 0 && int.TryParse(Convert.ToString(xlWorkSheet.Cells[j, nKeyFieldIndex1].Value), out nKeyFieldValue1))
                         {
                             DataRow drNew = m_dtData.NewRow();
                             // Merge mode looks the key up among the existing rows. In overwrite
@@ -463,13 +466,15 @@ namespace ExcelManager
                             }
 
                             // In merge mode a key that already exists is not added. drNew stays
-                            // detached, is filled below, and then its values are copied over the
-                            // found row.
+                            // detached, starts as a copy of the found row, is filled below, and
+                            // then its values are copied over the found row.
                             if (blOverWrite || (!blOverWrite && nImportItemCount == 0))
                             {
                                 drNew[strPrimaryKeyFiledName1] = nKeyFieldValue1;
                                 m_dtData.Rows.Add(drNew);
                             }
+                            else
+                                drNew.ItemArray = dataRowsFound[0].ItemArray;
 
                             string strFieldName = string.Empty;
                             string strFieldValue = string.Empty;
@@ -478,17 +483,17 @@ namespace ExcelManager
                             {
                                 strFieldName = m_dgvDataView.Columns[k].DataPropertyName;
 
-                                // Hidden grid columns are stored as 0, whatever the sheet holds.
-                                // This also applies to rows that are merged into existing ones.
+                                // Hidden grid columns of new rows are stored as 0, whatever the
+                                // sheet holds. Rows merged into existing ones keep their values.
                                 if (!m_dgvDataView.Columns[k].Visible)
                                 {
-                                    drNew[strFieldName] = 0;
+                                    if (blOverWrite || nImportItemCount == 0)
+                                        drNew[strFieldName] = 0;
                                     continue;
                                 }
 
                                 // Columns with no mapping, or mapped to a negative index, keep the
-                                // new row's defaults. In merge mode those defaults then overwrite
-                                // the found row through ItemArray.
+                                // new row's defaults, or in merge mode the found row's values.
                                 if (!mapDataField.ContainsKey(k))
                                     continue;
 
@@ -511,7 +516,7 @@ namespace ExcelManager
                                 dataRowsFound[0].ItemArray = drNew.ItemArray.Clone() as object[];
                             }
                         }
-                        else if (nKeyFieldIndex1 > 0 && nKeyFieldIndex2 > 0 && int.TryParse(xlWorkSheet.Cells[j, nKeyFieldIndex1].Value.ToString(), out nKeyFieldValue1) && int.TryParse(xlWorkSheet.Cells[j, nKeyFieldIndex2].Value.ToString(), out nKeyFieldValue2))
+                        else if (nKeyFieldIndex1 > 0 && nKeyFieldIndex2 > 0 && int.TryParse(Convert.ToString(xlWorkSheet.Cells[j, nKeyFieldIndex1].Value), out nKeyFieldValue1) && int.TryParse(Convert.ToString(xlWorkSheet.Cells[j, nKeyFieldIndex2].Value), out nKeyFieldValue2))
                         {
                             DataRow drNew = m_dtData.NewRow();
                             if (!blOverWrite)
@@ -527,6 +532,8 @@ namespace ExcelManager
                                 drNew[strPrimaryKeyFiledName1] = nKeyFieldValue1;
                                 m_dtData.Rows.Add(drNew);
                             }
+                            else
+                                drNew.ItemArray = dataRowsFound[0].ItemArray;
 
                             string strFieldName = string.Empty;
                             string strFieldValue = string.Empty;
@@ -537,7 +544,8 @@ namespace ExcelManager
 
                                 if (!m_dgvDataView.Columns[k].Visible)
                                 {
-                                    drNew[strFieldName] = 0;
+                                    if (blOverWrite || nImportItemCount == 0)
+                                        drNew[strFieldName] = 0;
                                     continue;
                                 }
 

@@ -26,7 +26,7 @@ public class ExportTests
 
         var texts = Ui.Export(DATA_PRODUCT_DEPARTMENT, dt, strPath, 1, hidden: "Memo");
 
-        Assert.Equal("Department.xls", texts[0]);
+        Assert.Equal("Department", texts[0]);
         Assert.Equal("Excel export complete.", texts[texts.Count - 1]);
         IWorkbook book = Ui.Read(strPath);
         Assert.IsType<HSSFWorkbook>(book);

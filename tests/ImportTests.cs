@@ -22,8 +22,9 @@ public class ImportTests
         return string.Join(",", dt.Select("", "DeptNo").Select(r => r["DeptNo"] + "=" + r["Name"]));
     }
 
-    // The sheet's columns are in another order than the grid's; each maps by its header.
-    static readonly string s_strDepartments = Book("in.xls", ("Depts", new[] { Row("Name", "DeptNo"), Row("Dairy & Eggs", 2), Row("Frozen", 4) }));
+    // The sheet's columns are in another order than the grid's; each maps by its header. A row
+    // with an empty key is skipped.
+    static readonly string s_strDepartments = Book("in.xls", ("Depts", new[] { Row("Name", "DeptNo"), Row("Dairy & Eggs", 2), Row("Nobody"), Row("Frozen", 4) }));
 
     [Fact]
     public void Import_adds_new_keys_and_updates_existing_rows_by_header_mapping()
@@ -63,21 +64,21 @@ public class ImportTests
             Combo(f, "cmbField2").SelectedIndex = 0;
         });
 
-        Assert.Equal("1=,2=Dairy,5=", Names(dt));
+        Assert.Equal("1=Fruit,2=Dairy,5=", Names(dt));
     }
 
     [Fact]
-    public void Import_with_a_two_column_key_merges_on_both_columns()
+    public void Import_with_a_two_column_key_merges_on_both_columns_and_keeps_hidden_fields()
     {
-        DataTable dt = Table(("DeptNo", typeof(int)), ("Code", typeof(int)), ("Name", typeof(string)));
+        DataTable dt = Table(("DeptNo", typeof(int)), ("Code", typeof(int)), ("Name", typeof(string)), ("Memo", typeof(string)));
         dt.PrimaryKey = new[] { dt.Columns[0], dt.Columns[1] };
-        dt.Rows.Add(1, 1, "Apple");
-        dt.Rows.Add(1, 2, "Pear");
-        string strPath = Book("in.xls", ("Plu", new[] { Row("DeptNo", "Code", "Name"), Row(1, 2, "Nashi"), Row(2, 2, "Milk") }));
+        dt.Rows.Add(1, 1, "Apple", "a");
+        dt.Rows.Add(1, 2, "Pear", "b");
+        string strPath = Book("in.xls", ("Plu", new[] { Row("DeptNo", "Code", "Name", "Memo"), Row(1, 2, "Nashi", "x"), Row(2, 2, "Milk", "y") }));
 
-        Import(DATA_PRODUCT_PLU, dt, strPath, "btnAdd");
+        Import(DATA_PRODUCT_PLU, dt, strPath, "btnAdd", hidden: "Memo");
 
-        Assert.Equal("1/1=Apple,1/2=Nashi,2/2=Milk", string.Join(",", dt.Select("", "DeptNo, Code").Select(r => r[0] + "/" + r[1] + "=" + r[2])));
+        Assert.Equal("1/1=Apple/a,1/2=Nashi/b,2/2=Milk/0", string.Join(",", dt.Select("", "DeptNo, Code").Select(r => r[0] + "/" + r[1] + "=" + r[2] + "/" + r[3])));
     }
 
     [Fact]

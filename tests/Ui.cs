@@ -93,9 +93,9 @@ static class Ui
 
     // Answers the open dialog, then the mapping dialog (through map, before OK), then the upload
     // choice with the button named choice.
-    public static List<string> Import(AppDefines.DataType type, DataTable dt, string path, string choice, Action<Form> map = null)
+    public static List<string> Import(AppDefines.DataType type, DataTable dt, string path, string choice, Action<Form> map = null, string hidden = null)
     {
-        return Run(() => new CExcelManager().ImportExcel(type, Grid(dt), 1, dt), f =>
+        return Run(() => new CExcelManager().ImportExcel(type, Grid(dt, hidden), 1, dt), f =>
         {
             if (f is frmExcelImport)
             {
