@@ -50,7 +50,6 @@ namespace ExcelManager
             if (key != null)
             {
                 strExcelVersion = key.GetValue(string.Empty).ToString();
-                key.GetValueNames();
                 key.Close();
 
                 if (!string.IsNullOrEmpty(strExcelVersion))
@@ -674,8 +673,7 @@ namespace ExcelManager
             int nXlRowIndex = 2;
             int nXlColIndex = 1;
 
-            int i = 1;
-            i = 0;
+            int i = 0;
             m_dlgExcelStatus.SetMinMax(i, m_dgvDataView.Rows.Count);
             foreach (DataGridViewRow dgvRow in m_dgvDataView.Rows)
             {
@@ -787,7 +785,7 @@ namespace ExcelManager
         bool ProcExportExcelFile()
         {
             bool blRet = false;
-            int i = 1;
+            int i = 0;
             List<string> listHeader = new List<string>();
             foreach (DataGridViewColumn dc in m_dgvDataView.Columns)
             {
@@ -826,7 +824,6 @@ namespace ExcelManager
                 xlWorkSheet.Columns["F:I", Type.Missing].NumberFormat = "@";
             }
 
-            i = 0;
             m_dlgExcelStatus.SetMinMax(i, m_dgvDataView.Rows.Count);
 
             foreach (DataGridViewRow dgvRow in m_dgvDataView.Rows)
@@ -952,8 +949,7 @@ namespace ExcelManager
                     // Date cells are read as a serial day count from 1899-12-30, so serial 2 gives
                     // 1900-01-01. A non-integer value, such as a fraction or a text date, makes
                     // int.Parse throw and the import stops.
-                    object objDay = new DateTime(1899, 12, 30).AddDays(int.Parse(xlWorkSheet.Cells[nXlRowIndex, nXlColIndex].Value.ToString()));
-                    strFieldValue = objDay.ToString();
+                    strFieldValue = new DateTime(1899, 12, 30).AddDays(int.Parse(xlWorkSheet.Cells[nXlRowIndex, nXlColIndex].Value.ToString())).ToString();
                 }
             }
             else if (strFieldName == "BeginTime" || strFieldName == "EndTime")
@@ -1051,7 +1047,7 @@ namespace ExcelManager
                     break;
 
                 case AppDefines.DataType.DATA_PRODUCT_INGRE:
-                    nRet = 9999; ;
+                    nRet = 9999;
                     break;
 
                 case AppDefines.DataType.DATA_STORE:
